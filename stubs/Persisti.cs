@@ -1,5 +1,5 @@
 // Stand-in for the maker's Persisti assembly (Ixvera.IFace.Persisti): the persist server, kept in this process.
-// String values by path, secret values apart from plain ones, one store shared by every connection.
+// String values (never null) by path, secret values apart from plain ones, one store shared by every connection.
 using System.Collections.Concurrent;
 
 namespace Ixvera.IFace.Persisti
@@ -49,12 +49,14 @@ namespace Ixvera.IFace.Persisti
 
         public bool SetStringAttributeByPathUnconverted(string path, string value)
         {
+            if (value == null) return false;
             sPlain[path] = value;
             return true;
         }
 
         public bool SetStringAttributeByPathUnconvertedSecret(string path, string value)
         {
+            if (value == null) return false;
             sSecret[path] = value;
             return true;
         }

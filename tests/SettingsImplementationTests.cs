@@ -64,6 +64,7 @@ public class SettingsImplementationTests
         Assert.Equal("Unknown setting: other", Assert.Throws<Exception>(() => mSettings.GetSetting(new Keys { "other" })).Message);
         Assert.Equal("Unknown setting: other", Assert.Throws<Exception>(() => mSettings.SetSetting(Pairs("other", "1"))).Message);
         Assert.Equal("Key[remTestNever] not found ", Assert.Throws<Exception>(() => mSettings.GetSetting(new Keys { "remTestNever" })).Message);
+        Assert.Equal("Key[remTestNull] not written ", Assert.Throws<Exception>(() => mSettings.SetSetting(Pairs("remTestNull", null))).Message);
         Assert.Equal("Unknown setting: methodNever", Assert.Throws<Exception>(() => mSettings.GetSetting(new Keys { "methodNever" })).Message);
     }
 }

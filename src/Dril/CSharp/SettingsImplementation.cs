@@ -104,7 +104,7 @@ namespace Ixvera.Ctlrsvc.Dril
                     if (key.StartsWith("rem"))
                     {
                         var value = (string)typeof(SettingItem).GetProperty("Value", BindingFlags.Public | BindingFlags.Instance).GetValue(setting);
-                        Writekey(key, value, secret);
+                        Dus.Assert(Writekey(key, value, secret), $"Key[{key}] not written ");
                     }
                     else if (key.StartsWith("method"))
                     {
@@ -121,6 +121,7 @@ namespace Ixvera.Ctlrsvc.Dril
             }
             catch (Exception e)
             {
+                mPersistServerSession = null;
                 Dus.FatalException(e);
             }
         }
@@ -155,6 +156,7 @@ namespace Ixvera.Ctlrsvc.Dril
             }
             catch (Exception e)
             {
+                mPersistServerSession = null;
                 Dus.FatalException(e);
             }
             return settings;
