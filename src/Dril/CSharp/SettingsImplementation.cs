@@ -63,7 +63,7 @@ namespace Ixvera.Ctlrsvc.Dril
             }
         }
 
-        private string Readkey(string key, bool secret)
+        private string ReadKey(string key, bool secret)
         {
             CheckSession();
 
@@ -84,7 +84,7 @@ namespace Ixvera.Ctlrsvc.Dril
             return null;
         }
 
-        private bool Writekey(string key, string value, bool secret)
+        private bool WriteKey(string key, string value, bool secret)
         {
             CheckSession();
             if (secret)
@@ -104,7 +104,7 @@ namespace Ixvera.Ctlrsvc.Dril
                     if (key.StartsWith("rem"))
                     {
                         var value = (string)typeof(SettingItem).GetProperty("Value", BindingFlags.Public | BindingFlags.Instance).GetValue(setting);
-                        Dus.Assert(Writekey(key, value, secret), $"Key[{key}] not written ");
+                        Dus.Assert(WriteKey(key, value, secret), $"Key[{key}] not written ");
                     }
                     else if (key.StartsWith("method"))
                     {
@@ -139,7 +139,7 @@ namespace Ixvera.Ctlrsvc.Dril
                     typeof(SettingItem).GetProperty("Key", BindingFlags.Public | BindingFlags.Instance).SetValue(setting, key);
                     if (key.StartsWith("rem"))
                     {
-                        typeof(SettingItem).GetProperty("Value", BindingFlags.Public | BindingFlags.Instance).SetValue(setting, Readkey(key, secret));
+                        typeof(SettingItem).GetProperty("Value", BindingFlags.Public | BindingFlags.Instance).SetValue(setting, ReadKey(key, secret));
                     }
                     else if (key.StartsWith("method"))
                     {
